@@ -224,7 +224,7 @@ namespace GarlaVik
         /// error code, the message and the connection settings, but never the passwords. On that
         /// path the company object is not disconnected.
         /// </summary>
-        internal static bool TestSAPConnection(DatabaseEntry de)
+        public static bool TestSAPConnection(DatabaseEntry de)
         {
             SAPbobsCOM.Company diCompany = (SAPbobsCOM.Company)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("632F4591-AA62-4219-8FB6-22BCF5F60100")));
          

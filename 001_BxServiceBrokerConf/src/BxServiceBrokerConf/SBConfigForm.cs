@@ -830,6 +830,7 @@ namespace BxServiceBrokerConf
             oldConfEntry.Parameters.Where(p=>p.Name=="CONFENTRYWMSINSTALLATIONLOCATION").First().Value = myWMSLocation;
 
             cmgr.Save();
+            ChangeServiceExitIfAnyModuleLoadingFails(BrokerConfiguration.Me.ExitIfAnyModuleLoadingFails);
         }
 
         /// <summary>

@@ -242,13 +242,10 @@ namespace GarlaVik.Modules.Glassfish
             string res = RESTLib.HttpPostJSON(url, js, myUsername, myPassword);
         }
 
-        /// <summary>
-        /// The port is always 1433, whatever the entry holds.
-        /// </summary>
         public void SetDatabaseForBXConnectionPool(DatabaseEntry de)
         {
             var sqlProperties = new Dictionary<string, string>();
-            sqlProperties.Add("portNumber", "1433");
+            sqlProperties.Add("portNumber", de.Port.ToString());
             sqlProperties.Add("password", de.SQLPassword);
             sqlProperties.Add("user", de.SQLUser);
             sqlProperties.Add("serverName", de.Server);
