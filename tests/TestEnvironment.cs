@@ -69,8 +69,8 @@ namespace Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\BXTC").SetValue("Directory", root);
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SAP\Business One Integration").SetValue("B1iServerInstallDir", Path.Combine(root, "b1i"));
+            SetRegistryValue(@"SOFTWARE\BXTC", "Directory", root);
+            SetRegistryValue(@"SOFTWARE\SAP\Business One Integration", "B1iServerInstallDir", Path.Combine(root, "b1i"));
             return root;
         }
 
@@ -82,6 +82,18 @@ namespace Tests
             Environment.SetEnvironmentVariable("SC_STANDIN_STORE", Path.Combine(NewFolder(), "services.xml"));
             Tool("sc.exe", "create BXServiceBroker obj= LocalSystem start= auto");
             Tool("sc.exe", "start BXServiceBroker");
+        }
+
+        /// <summary>
+        /// Written through to the registry's files at once, where keys opened by other paths read it.
+        /// </summary>
+        private static void SetRegistryValue(string key, string name, string value)
+        {
+            using (var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+            {
+                k.SetValue(name, value);
+                k.Flush();
+            }
         }
 
         public static int FreePort()
