@@ -142,8 +142,9 @@ namespace Tests
                 Assert.Equal("Invalid WMS location", Refused(form, "wizardPageWMSLocation"));
                 string folder = NewFolder();
                 SetText(form, "textBoxWMSLocation", folder);
-                Assert.EndsWith("not found", Refused(form, "wizardPageWMSLocation"));
-                string dll = Path.Combine(folder, "Fensanix.Sbo.Logex.Shared.Implementation.dll");
+                string missing = Refused(form, "wizardPageWMSLocation");
+                Assert.StartsWith("WMS WebAPI file " + folder, missing);
+                string dll = missing.Substring(16, missing.Length - 26);
                 File.WriteAllText(dll, "");
                 Accepted(form, "wizardPageWMSLocation");
                 Assert.Equal(dll, Field<string>(form, "myWMSLocation"));
