@@ -5,7 +5,7 @@
 set -e
 cd "$(dirname "$0")/.."
 
-if [ ! -f stubs/bin/sc.exe ] || [ ! -f stubs/bin/GlassfishStandIn.exe ]; then
+if [ ! -f stubs/bin/sc.exe ] || [ ! -f stubs/bin/reg.exe ] || [ ! -f stubs/bin/GlassfishStandIn.exe ]; then
     dotnet build -v q
 fi
 

@@ -54,6 +54,9 @@ namespace Tests
                 string first = File.ReadAllText(file);
                 form.SaveSettings();
                 Assert.Equal(first, File.ReadAllText(file));
+                SetField(form, "myWMSLocation", null);
+                form.SaveSettings();
+                Assert.Equal(first, File.ReadAllText(file));
             }
 
             cmgr.Load();

@@ -29,7 +29,7 @@ namespace Tests
         /// <summary>
         /// Points the sample domain at ports of its own and starts the stand-in on them.
         /// </summary>
-        private static StandIn StartGlassfish(string root, out int adminPort)
+        private static StandIn StartGlassfish(string root, out int adminPort, params string[] account)
         {
             var doc = new XmlDocument();
             doc.Load(DomainXml(root));
@@ -37,7 +37,7 @@ namespace Tests
             doc.SelectSingleNode("//network-listener[@protocol='admin-listener']/@port").Value = adminPort.ToString();
             doc.SelectSingleNode("//network-listener[@protocol='http-listener-1']/@port").Value = FreePort().ToString();
             doc.Save(DomainXml(root));
-            return StartStandIn("GlassfishStandIn.exe", adminPort, Path.GetDirectoryName(Path.GetDirectoryName(DomainXml(root))));
+            return StartStandIn("GlassfishStandIn.exe", adminPort, new[] { Path.GetDirectoryName(Path.GetDirectoryName(DomainXml(root))) }.Concat(account).ToArray());
         }
 
         [Fact]
@@ -104,7 +104,7 @@ namespace Tests
             }
             Assert.Contains("port=\"18090\"", File.ReadAllText(DomainXml(root)));
 
-            var stopped = new GlassfishConfigTab(new GlassfishConfigurationModule(), Service("Glassfish"));
+            var stopped = new GlassfishConfigTab(new GlassfishConfigurationModule(Service("Glassfish")), Service("Glassfish"));
             Field<GlassfishConfigurationModule>(stopped, "myGlassfishModule").Init();
             stopped.LoadData();
             Assert.StartsWith("Glassfish is NOT running", Field<Label>(stopped, "myGlassfishStatus").Text);
@@ -118,10 +118,12 @@ namespace Tests
             var cmgr = new BxServiceConfigurationManager();
             cmgr.Load();
             cmgr.DatabaseConfig.Databases[0].Port = 1501;
+            cmgr.DatabaseConfig.Databases[0].SQLPassword = "sa'pw";
+            cmgr.GetConfigurationForService("Glassfish").Parameters.ForEach(p => p.Value = p.Name + "2");
             cmgr.Save();
             string root = NewInstall();
             int adminPort;
-            using (StartGlassfish(root, out adminPort))
+            using (StartGlassfish(root, out adminPort, "ADMINUSER2", "ADMINPASSWORD2"))
             {
                 new ServiceManagerForm().RewriteConfiguration();
                 new ServiceManagerForm().RewriteConfiguration();
@@ -139,6 +141,7 @@ namespace Tests
             domain.Load(DomainXml(root));
             var pool = domain.SelectSingleNode("//jdbc-connection-pool[@name='BxConnectionPool']");
             Assert.Equal("1501", pool.SelectSingleNode("property[@name='portNumber']/@value").Value);
+            Assert.Equal("sa'pw", pool.SelectSingleNode("property[@name='password']/@value").Value);
             Assert.Equal("SBODEMOUS", pool.SelectSingleNode("property[@name='databaseName']/@value").Value);
             Assert.Equal(new[] { "BxCP_SBODEMODE", "BxCP_SBODEMOUS", "BxConnectionPool", "DerbyPool" }, domain.SelectNodes("//jdbc-connection-pool/@name").Cast<XmlNode>().Select(n => n.Value).OrderBy(n => n, System.StringComparer.Ordinal));
             Assert.Equal(new[] { "jdbc/BxCP_SBODEMODE", "jdbc/BxCP_SBODEMOUS", "jdbc/BxConnection" }, domain.SelectNodes("//jdbc-resource/@jndi-name").Cast<XmlNode>().Select(n => n.Value).OrderBy(n => n, System.StringComparer.Ordinal));

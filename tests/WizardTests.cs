@@ -105,7 +105,9 @@ namespace Tests
         {
             NewConfiguration(false);
             Environment.SetEnvironmentVariable("SC_STANDIN_STORE", Path.Combine(NewFolder(), "services.xml"));
-            using (var form = new SBConfigForm())
+            SBConfigForm form = null;
+            Assert.Contains("The specified service does not exist", AnswerMessageBoxes(DialogResult.OK, () => form = new SBConfigForm()).Single());
+            using (form)
             {
                 SetText(form, "textBoxPassword", "pw");
                 Assert.Contains("The specified service does not exist", Refused(form, "wizardPageService"));

@@ -93,14 +93,20 @@ namespace GarlaVik
             // Arguments are joined with single spaces and not quoted, so one containing spaces
             // reaches the new process as several arguments.
             procInfo.Arguments = string.Join(" ", args);
-            procInfo.Verb = "runasuser";
+            procInfo.Verb = "runas";
             // A verb only takes effect through the shell, so UseShellExecute must stay true.
             procInfo.UseShellExecute = true;
             Process proc = new Process();
             proc.StartInfo = procInfo;
             // The call does not wait for the new process to exit; control goes straight back to
-            // show the warning.
-            proc.Start();
+            // show the warning, also when the user cancels the elevation prompt.
+            try
+            {
+                proc.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+            }
         }
 
         /// <summary>

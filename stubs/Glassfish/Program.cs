@@ -10,6 +10,7 @@ using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Script.Serialization;
 using System.Xml;
 
 namespace GlassfishStandIn
@@ -21,13 +22,17 @@ namespace GlassfishStandIn
         private static string myDomainDir;
         private static string myDomainXml;
         private static int myAdminPort;
+        private static string myAdminAuthorization;
 
         /// <summary>
-        /// Usage: GlassfishStandIn.exe DOMAIN_DIR. Serves until killed.
+        /// Usage: GlassfishStandIn.exe DOMAIN_DIR [ADMIN_USER ADMIN_PASSWORD], the admin account
+        /// being admin/admin when not given. Serves until killed.
         /// </summary>
         public static void Main(string[] args)
         {
             myDomainDir = args[0];
+            string account = args.Length > 2 ? args[1] + ":" + args[2] : "admin:admin";
+            myAdminAuthorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(account));
             myDomainXml = Path.Combine(myDomainDir, "config", "domain.xml");
             var doc = new XmlDocument();
             doc.Load(myDomainXml);
@@ -75,7 +80,7 @@ namespace GlassfishStandIn
                     Reply(ctx, 404, "Not found", "text/plain");
                 return;
             }
-            if (req.Headers["Authorization"] != "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("admin:admin")))
+            if (req.Headers["Authorization"] != myAdminAuthorization)
             {
                 ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"admin-realm\"");
                 Reply(ctx, 401, Map("FAILURE", "Authentication failed"));
@@ -137,8 +142,8 @@ namespace GlassfishStandIn
                 foreach (XmlNode old in p.SelectNodes("property"))
                     p.RemoveChild(old);
                 // A JSON array of {'name':'N','value':'V'} objects.
-                foreach (Match m in Regex.Matches(body, "name.:.([^'\"]*).,.value.:.([^'\"]*)"))
-                    Add(p, "property", "name", m.Groups[1].Value, "value", m.Groups[2].Value);
+                foreach (var property in new JavaScriptSerializer().Deserialize<List<Dictionary<string, string>>>(body))
+                    Add(p, "property", "name", property["name"], "value", property["value"]);
                 doc.Save(myDomainXml);
                 Reply(ctx, 200, Map("SUCCESS", "Properties of " + name + " set."));
             }

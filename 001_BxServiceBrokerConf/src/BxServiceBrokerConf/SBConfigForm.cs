@@ -827,7 +827,8 @@ namespace BxServiceBrokerConf
                 cmgr.ServiceConfig.GlobalParameters.Add(new ParameterEntry() { Name = ADMIN_PASSWORD, ValueType = ConfValueTypes.PASSWORD, Description = "Password for admin page", Value = save2 });
             }
 
-            oldConfEntry.Parameters.Where(p=>p.Name=="CONFENTRYWMSINSTALLATIONLOCATION").First().Value = myWMSLocation;
+            // A skipped WMS page keeps the stored location.
+            oldConfEntry.Parameters.Where(p=>p.Name=="CONFENTRYWMSINSTALLATIONLOCATION").First().Value = myWMSLocation ?? oldConfEntry.GetParameter("CONFENTRYWMSINSTALLATIONLOCATION");
 
             cmgr.Save();
             ChangeServiceExitIfAnyModuleLoadingFails(BrokerConfiguration.Me.ExitIfAnyModuleLoadingFails);
@@ -912,11 +913,13 @@ namespace BxServiceBrokerConf
         /// </summary>
         public void RunInWait(string waitText, Action<System.ComponentModel.BackgroundWorker> workerAction)
         {
-            WaitForm f = new WaitForm(this);
-            f.SetText(waitText);
-            f.SetWorkerAction(workerAction);
-            f.ShowDialog();
-            if (f.ErrorException != null) throw f.ErrorException;
+            using (WaitForm f = new WaitForm(this))
+            {
+                f.SetText(waitText);
+                f.SetWorkerAction(workerAction);
+                f.ShowDialog();
+                if (f.ErrorException != null) throw f.ErrorException;
+            }
 
             TopMost = true;                        
         }        
@@ -1023,8 +1026,9 @@ namespace BxServiceBrokerConf
                     }
                     else
                     {
-                        // The company list is loaded only after the connection test succeeds.
-                        Page3Init();
+                        // The company list is loaded only after the connection test succeeds, on
+                        // the window's thread, since it fills the window's controls.
+                        Invoke(new Action(Page3Init));
                     }
                 
                 });
@@ -1184,7 +1188,7 @@ namespace BxServiceBrokerConf
                 // The box is left empty when the state has no value.
                 textBoxServiceState.Text = status.HasValue ? status.ToString() : "";
             }
-            catch { };
+            catch (Exception ex) { HandleException(ex); };
         }
 
         private void wizardPageSAPConnection_ShowFromNext(object sender, EventArgs e)

@@ -46,7 +46,7 @@ namespace GarlaVik.Forms
                     tab = brokerTab;
                     break;
                 case "glassfish":
-                    myModule = new GlassfishConfigurationModule();
+                    myModule = new GlassfishConfigurationModule(se);
                     var glassfishTab = new GlassfishConfigTab(myModule, se);
                     myLoadTabData = glassfishTab.LoadData;
                     tab = glassfishTab;

@@ -60,7 +60,7 @@ namespace GarlaVik.Forms
                         tomcat.SetDatabaseForBXConnection(first);
                         break;
                     case "glassfish":
-                        var module = new GlassfishConfigurationModule();
+                        var module = new GlassfishConfigurationModule(se);
                         module.Init();
                         GlassfishInterface glassfish = module.NewGlassfishInterface();
                         glassfish.CreateBXConnectionPoolAndResourceIfNeeded();

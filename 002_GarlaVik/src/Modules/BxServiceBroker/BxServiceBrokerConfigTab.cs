@@ -45,8 +45,8 @@ namespace GarlaVik.Modules.BxServiceBroker
 		{
 			try
 			{
-				ServiceController sc = new ServiceController(myServiceEntry.WindowsServiceName);
-                if (sc.Status != ServiceControllerStatus.Running) return;
+				using (ServiceController sc = new ServiceController(myServiceEntry.WindowsServiceName))
+                    if (sc.Status != ServiceControllerStatus.Running) return;
 
                 // Cleared first so that a failure in the call below leaves null instead of a stale
                 // list.
@@ -88,12 +88,14 @@ namespace GarlaVik.Modules.BxServiceBroker
 			// A missing PORT parameter gives 0, which ends up in AdminPageLink.
 			myBxServiceBrokerConfigurationModule.AdminPort = myServiceEntry.GetParameterInt(CONFIG_PORT, 0);
 
-            ServiceController sc = new ServiceController(myServiceEntry.WindowsServiceName);
-			myIsRunning = true;
-			if (sc.Status != ServiceControllerStatus.Running)
-			{
-				myIsRunning = false;
-			}
+            using (ServiceController sc = new ServiceController(myServiceEntry.WindowsServiceName))
+            {
+				myIsRunning = true;
+				if (sc.Status != ServiceControllerStatus.Running)
+				{
+					myIsRunning = false;
+				}
+            }
 
 			if (myIsRunning)
 			{
@@ -197,15 +199,16 @@ namespace GarlaVik.Modules.BxServiceBroker
             {
                 try
                 {
-                    // Uses Name here, while the status checks elsewhere use WindowsServiceName.
-                    ServiceController sercon = new ServiceController(myServiceEntry.Name);
-                    if (sercon.Status.Equals(ServiceControllerStatus.Running) || sercon.Status.Equals(ServiceControllerStatus.StartPending))
+                    using (ServiceController sercon = new ServiceController(myServiceEntry.WindowsServiceName))
                     {
-                        sercon.Stop();
+                        if (sercon.Status.Equals(ServiceControllerStatus.Running) || sercon.Status.Equals(ServiceControllerStatus.StartPending))
+                        {
+                            sercon.Stop();
+                        }
+                        sercon.WaitForStatus(ServiceControllerStatus.Stopped);
+                        sercon.Start();
+                        sercon.WaitForStatus(ServiceControllerStatus.Running);
                     }
-                    sercon.WaitForStatus(ServiceControllerStatus.Stopped);
-                    sercon.Start();
-                    sercon.WaitForStatus(ServiceControllerStatus.Running);
                     this.RefreshAppsAndServiceEntry();
                 }
                 catch (Exception ex)

@@ -16,10 +16,24 @@ namespace GarlaVik.Modules.Glassfish
         protected int myPublicPort2;
         protected string myGlassfishDirectory;
         protected int myAdminPort = 0;
+        protected string myAdminUser;
+        protected string myAdminPassword;
 
         protected const string PROPNAME_ADMINPORT = "Admin Port";
         protected const string PROPNAME_HTTPPORT1 = "Web Port";
         protected const string PROPNAME_HTTPPORT2 = "Web Port 2";
+        public const string PARAM_ADMINUSER = "ADMINUSER";
+        public const string PARAM_ADMINPASSWORD = "ADMINPASSWORD";
+
+        /// <summary>
+        /// The admin account comes from the service's parameters; without them the domain's
+        /// default account is used.
+        /// </summary>
+        public GlassfishConfigurationModule(ServiceEntry se)
+        {
+            myAdminUser = se.GetParameter(PARAM_ADMINUSER) ?? "admin";
+            myAdminPassword = se.GetParameter(PARAM_ADMINPASSWORD) ?? "admin";
+        }
 
         public override void Init()
         {
@@ -31,7 +45,7 @@ namespace GarlaVik.Modules.Glassfish
         public GlassfishInterface NewGlassfishInterface()
         {
             if (myAdminPort == 0) throw new Exception("No admin port/not initialized yet");
-            return new GlassfishInterface("localhost", this.myAdminPort, this.myPublicPort);
+            return new GlassfishInterface("localhost", this.myAdminPort, this.myPublicPort, myAdminUser, myAdminPassword);
         }
 
 
@@ -46,6 +60,7 @@ namespace GarlaVik.Modules.Glassfish
             key = Microsoft.Win32.Registry.LocalMachine;
             Microsoft.Win32.RegistryKey subkey = key.OpenSubKey(KEYPATH);
             object result = subkey.GetValue(KEY_DIRECTORY);
+            subkey.Close();
             string glassfishRoot = (string)result;
             myGlassfishDirectory = Path.Combine(glassfishRoot, DIR_GLASSFISH);
         }

@@ -27,10 +27,10 @@ namespace GarlaVik.Modules.Glassfish
 
         protected const string EXITCODE_SUCCESS = "SUCCESS";
 
-        public GlassfishInterface(string server, int adminPort, int publicPort)
+        public GlassfishInterface(string server, int adminPort, int publicPort, string username, string password)
         {
-            myUsername = "admin";
-            myPassword = "admin";
+            myUsername = username;
+            myPassword = password;
 
             myBaseURL = "http://" + server + ":" + adminPort;
             myPublicURL = "http://" + server + ":" + publicPort;
@@ -213,17 +213,16 @@ namespace GarlaVik.Modules.Glassfish
         }
 
         /// <summary>
-        /// Key and value are pasted between single quotes without escaping, so a quote in either
-        /// one changes the JSON.
+        /// Key and value are escaped for JavaScript, so a quote in either one stays in its string.
         /// </summary>
         protected void AddJSPart(List<string> jsParts, string key, string value)
         {
-            jsParts.Add("{'name':'" + key + "','value':'" + value + "'}");
+            jsParts.Add("{'name':'" + HttpUtility.JavaScriptStringEncode(key) + "','value':'" + HttpUtility.JavaScriptStringEncode(value) + "'}");
         }
 
         /// <summary>
-        /// Posts all properties as one JSON array to the pool's property endpoint. The reply is not
-        /// passed through HandleResult, so an error exit code is not raised here.
+        /// Posts all properties as one JSON array to the pool's property endpoint. HandleResult
+        /// throws unless the reply's exit_code is SUCCESS.
         /// </summary>
         public void UpdateJDBCConnectionPool(string poolName, Dictionary<string, string> sqlProperties)
         {
@@ -239,7 +238,7 @@ namespace GarlaVik.Modules.Glassfish
             }
 
             var js = "[" + string.Join(",", jsParts.ToArray()) + "]";
-            string res = RESTLib.HttpPostJSON(url, js, myUsername, myPassword);
+            string res = HandleResult(RESTLib.HttpPostJSON(url, js, myUsername, myPassword));
         }
 
         public void SetDatabaseForBXConnectionPool(DatabaseEntry de)

@@ -52,6 +52,7 @@ namespace GarlaVik.Modules.Tomcat
                 // Old ITDI format
                 b1iRootDir = sSKey.GetValue("InstallLocation")?.ToString();
             }
+            sSKey.Close();
             if (b1iRootDir == null)
                 throw new Exception("B1 Integration not installed, registry key for directory not found");
 
@@ -94,7 +95,7 @@ namespace GarlaVik.Modules.Tomcat
                     if (cnodes != null)
                     {
                         foreach (XmlNode cnode in cnodes)
-                            if (cnode.Attributes.Item(DOCBASE_ATTRIBUTE_IDX).Value.StartsWith("BxTC", StringComparison.OrdinalIgnoreCase)) hostNode.RemoveChild(cnode);
+                            if (cnode.Attributes["docBase"]?.Value.StartsWith("BxTC", StringComparison.OrdinalIgnoreCase) == true) hostNode.RemoveChild(cnode);
                     }
 
                     // These are all base applications found in webapps
@@ -149,7 +150,7 @@ namespace GarlaVik.Modules.Tomcat
                     if (cnodes != null)
                     {
                         foreach (XmlNode cnode in cnodes)
-                            if (cnode.Attributes.Item(DOCBASE_ATTRIBUTE_IDX).Value.StartsWith("BxTC", StringComparison.OrdinalIgnoreCase)) hostNode.RemoveChild(cnode);
+                            if (cnode.Attributes["docBase"]?.Value.StartsWith("BxTC", StringComparison.OrdinalIgnoreCase) == true) hostNode.RemoveChild(cnode);
                     }
                 }
 
@@ -160,8 +161,6 @@ namespace GarlaVik.Modules.Tomcat
                 throw new Exception("Cannot update server.xml for Tomcat, error: " + e.Message);
             }
         }
-
-        static int DOCBASE_ATTRIBUTE_IDX = 1;
 
         public class AppInfo
         {
