@@ -15,18 +15,18 @@ namespace GarlaVik
     {
    
             //DBServerType
-            public const int XXBoDataServerTypes_MSSQL2005 = 4;
-            public const int XXBoDataServerTypes_MSSQL2008 = 6;
-            public const int XXBoDataServerTypes_MSSQL2012 = 7;
-            public const int XXBoDataServerTypes_MSSQL2014 = 8;
-            public const int XXBoDataServerTypes_HANADB = 9;
-            public const int XXBoDataServerTypes_MSSQL2016 = 10;
-            public const int XXBoDataServerTypes_MSSQL2017 = 11;
-            public const int XXBoDataServerTypes_MSSQL2019 = 15;
-            public const int XXBoDataServerTypes_MSSQL2022 = 17;
+            public const int BoDataServerTypes_MSSQL2005 = 4;
+            public const int BoDataServerTypes_MSSQL2008 = 6;
+            public const int BoDataServerTypes_MSSQL2012 = 7;
+            public const int BoDataServerTypes_MSSQL2014 = 8;
+            public const int BoDataServerTypes_HANADB = 9;
+            public const int BoDataServerTypes_MSSQL2016 = 10;
+            public const int BoDataServerTypes_MSSQL2017 = 11;
+            public const int BoDataServerTypes_MSSQL2019 = 15;
+            public const int BoDataServerTypes_MSSQL2022 = 17;
 
             //Languages
-            public const int XXBoSuppLangs_ln_English = 3;
+            public const int BoSuppLangs_ln_English = 3;
 
 
         public static bool TestDBConnection(DBConfData cd, out string errorMessage)
@@ -95,7 +95,6 @@ namespace GarlaVik
             {
                 try
                 {
-                    string connectionString;
                     string serverWithPort = cd.DatabaseServer;
                     // A port of zero or less, or 1433, leaves the data source as the bare server
                     // name. Any other port is appended after a comma, as SqlClient expects, for
@@ -108,9 +107,8 @@ namespace GarlaVik
                     connectionBuilder.DataSource = serverWithPort ?? string.Empty;
                     connectionBuilder.UserID = cd.DatabaseUsername ?? string.Empty;
                     connectionBuilder.Password = cd.DatabasePassword ?? string.Empty;
-                    connectionString = connectionBuilder.ConnectionString;
 
-                    using (DbConnection sqlConnection = new SqlConnection(connectionString))
+                    using (DbConnection sqlConnection = new SqlConnection(connectionBuilder.ConnectionString))
                     {
                         sqlConnection.Open();
                     }
@@ -150,34 +148,34 @@ namespace GarlaVik
             {
                 case "MSSQL 2005":
   
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2005;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2005;
                     break;
                 case "MSSQL 2008":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2008;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2008;
                     break;
                 case "MSSQL 2012":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2012;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2012;
                     break;
                 case "MSSQL 2014":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2014;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2014;
                     break;
                 case "MSSQL 2016":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2016;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2016;
                     break;
                 case "MSSQL 2017":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2017;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2017;
                     break;
                 case "MSSQL 2019":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2019;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2019;
                     break;
                 case "MSSQL 2022":
-                    diCompany.DbServerType = XXBoDataServerTypes_MSSQL2022;
+                    diCompany.DbServerType = BoDataServerTypes_MSSQL2022;
                     break;
                 case "HANADB":
-                    diCompany.DbServerType = XXBoDataServerTypes_HANADB;
+                    diCompany.DbServerType = BoDataServerTypes_HANADB;
                     break;
             }
-            diCompany.language = XXBoSuppLangs_ln_English;
+            diCompany.language = BoSuppLangs_ln_English;
 
         }
         /// <summary>

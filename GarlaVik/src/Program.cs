@@ -51,15 +51,11 @@ namespace GarlaVik
         /// <returns>true if the current user has administrator privileges; otherwise, false.</returns>
         public static bool IsAdministrator()
         {
-            bool isAdmin;
-
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
             WindowsPrincipal principal = new WindowsPrincipal(identity);
             // This reflects the current token, so an administrator account running without
             // elevation gets false here.
-            isAdmin = principal.IsInRole(WindowsBuiltInRole.Administrator);
-
-            return isAdmin;
+            return principal.IsInRole(WindowsBuiltInRole.Administrator);
         }
 
         /// <summary>
