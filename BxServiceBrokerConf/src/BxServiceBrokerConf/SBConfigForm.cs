@@ -780,8 +780,7 @@ namespace BxServiceBrokerConf
 
             BxServiceConfigurationManager cmgr = new BxServiceConfigurationManager();
             cmgr.Load();
-            var oldConfEntry = cmgr.GetConfigurationForService("BXServiceBroker");
-            myOldServiceEntry = oldConfEntry;              
+            myOldServiceEntry = cmgr.GetConfigurationForService("BXServiceBroker");
         }
 
         public void SaveSettings()
@@ -806,25 +805,25 @@ namespace BxServiceBrokerConf
 
             // The global database settings are overwritten with the connection just tested, so
             // they always match the last database saved.
-            GlobalDBConfigEntry save = cmgr.ServiceConfig.GlobalDBConfig;
-            save.Server = newDB.Server;
-            save.Port = newDB.Port;
-            save.SQLVersion = newDB.SQLVersion;
-            save.SQLUser = newDB.SQLUser;
-            save.SQLPassword = newDB.SQLPassword;
-            save.Language = newDB.Language;
+            GlobalDBConfigEntry globalDB = cmgr.ServiceConfig.GlobalDBConfig;
+            globalDB.Server = newDB.Server;
+            globalDB.Port = newDB.Port;
+            globalDB.SQLVersion = newDB.SQLVersion;
+            globalDB.SQLUser = newDB.SQLUser;
+            globalDB.SQLPassword = newDB.SQLPassword;
+            globalDB.Language = newDB.Language;
 
             // The admin password is replaced only when one was entered; otherwise the stored value
             // is left as it is.
             if (!String.IsNullOrEmpty(myWebPassword))
             {
-                string save2 = myWebPassword;
+                string storedPassword = myWebPassword;
                 if (DateTime.Compare(DateTime.Today, new DateTime(2016, 2, 1)) > 0)
-                    save2 = "*ENC*" + BxLibCore.TXStringEncoder.Encode(save2);
+                    storedPassword = "*ENC*" + BxLibCore.TXStringEncoder.Encode(storedPassword);
                 // Any existing ADMINPWD parameter is removed before the new one is added, so
                 // exactly one remains.
                 cmgr.ServiceConfig.GlobalParameters = cmgr.ServiceConfig.GlobalParameters.Where(p => p.Name != ADMIN_PASSWORD).ToList();
-                cmgr.ServiceConfig.GlobalParameters.Add(new ParameterEntry() { Name = ADMIN_PASSWORD, ValueType = ConfValueTypes.PASSWORD, Description = "Password for admin page", Value = save2 });
+                cmgr.ServiceConfig.GlobalParameters.Add(new ParameterEntry() { Name = ADMIN_PASSWORD, ValueType = ConfValueTypes.PASSWORD, Description = "Password for admin page", Value = storedPassword });
             }
 
             // A skipped WMS page keeps the stored location.
