@@ -20,7 +20,7 @@ namespace GarlaVik.Modules.BxServiceBroker
             this.mySBStatus = new System.Windows.Forms.Label();
             this.myOpenFileDialog = new System.Windows.Forms.OpenFileDialog();
             this.ToolStrip = new System.Windows.Forms.ToolStrip();
-            this.ContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.ModuleContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.ButtonInstallModule = new System.Windows.Forms.ToolStripButton();
             this.ButtonRemoveModule = new System.Windows.Forms.ToolStripButton();
             this.ButtonAdminPage = new System.Windows.Forms.ToolStripButton();
@@ -29,13 +29,13 @@ namespace GarlaVik.Modules.BxServiceBroker
             this.RemoveModuleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.RemoveAllToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.ToolStrip.SuspendLayout();
-            this.ContextMenuStrip.SuspendLayout();
+            this.ModuleContextMenuStrip.SuspendLayout();
             this.SuspendLayout();
             // 
             // myApplicationsListbox
             // 
             this.myApplicationsListbox.BorderStyle = System.Windows.Forms.BorderStyle.None;
-            this.myApplicationsListbox.ContextMenuStrip = this.ContextMenuStrip;
+            this.myApplicationsListbox.ContextMenuStrip = this.ModuleContextMenuStrip;
             this.myApplicationsListbox.Dock = System.Windows.Forms.DockStyle.Fill;
             this.myApplicationsListbox.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.myApplicationsListbox.FormattingEnabled = true;
@@ -79,14 +79,14 @@ namespace GarlaVik.Modules.BxServiceBroker
             this.ToolStrip.Size = new System.Drawing.Size(508, 25);
             this.ToolStrip.TabIndex = 9;
             // 
-            // ContextMenuStrip
+            // ModuleContextMenuStrip
             // 
-            this.ContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.ModuleContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.InstallToolStripMenuItem,
             this.RemoveModuleToolStripMenuItem,
             this.RemoveAllToolStripMenuItem});
-            this.ContextMenuStrip.Name = "ContextMenuStrip";
-            this.ContextMenuStrip.Size = new System.Drawing.Size(162, 70);
+            this.ModuleContextMenuStrip.Name = "ModuleContextMenuStrip";
+            this.ModuleContextMenuStrip.Size = new System.Drawing.Size(162, 70);
             // 
             // ButtonInstallModule
             // 
@@ -162,7 +162,7 @@ namespace GarlaVik.Modules.BxServiceBroker
             this.Load += new System.EventHandler(this.BxServiceBrokerConfigTab_Load);
             this.ToolStrip.ResumeLayout(false);
             this.ToolStrip.PerformLayout();
-            this.ContextMenuStrip.ResumeLayout(false);
+            this.ModuleContextMenuStrip.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -175,7 +175,7 @@ namespace GarlaVik.Modules.BxServiceBroker
         private System.Windows.Forms.ToolStripButton ButtonRemoveModule;
         private System.Windows.Forms.ToolStripButton ButtonAdminPage;
         private System.Windows.Forms.ToolStripButton ButtonRemoveAll;
-        private System.Windows.Forms.ContextMenuStrip ContextMenuStrip;
+        private System.Windows.Forms.ContextMenuStrip ModuleContextMenuStrip;
         private System.Windows.Forms.ToolStripMenuItem InstallToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem RemoveModuleToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem RemoveAllToolStripMenuItem;

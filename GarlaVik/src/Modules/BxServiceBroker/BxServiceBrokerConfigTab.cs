@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
-using System.Runtime.InteropServices.ComTypes;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using BxServiceBrokerInterface;
@@ -134,9 +133,9 @@ namespace GarlaVik.Modules.BxServiceBroker
 				{
                     int moduleCount = 0;
                     Cursor.Current = Cursors.WaitCursor;
-                    foreach (string moduleName in this.myOpenFileDialog.FileNames)
+                    foreach (string packageFile in this.myOpenFileDialog.FileNames)
                     {
-                        myBxServiceBrokerConfigurationModule.InstallModulePackage(moduleName);
+                        myBxServiceBrokerConfigurationModule.InstallModulePackage(packageFile);
                         ++moduleCount;
                     }
 
@@ -170,14 +169,14 @@ namespace GarlaVik.Modules.BxServiceBroker
 
 				// Only the text before the first space is passed to removal. For example "Mod 2"
 				// becomes "Mod".
-				string informativeString = (myApplicationsListbox.SelectedItem as AppInfo).AppName;
+				string moduleName = (myApplicationsListbox.SelectedItem as AppInfo).AppName;
                 //remove custom module number
-                if (informativeString.Contains(" "))
-                    informativeString = informativeString.Substring(0, informativeString.IndexOf(" "));
+                if (moduleName.Contains(" "))
+                    moduleName = moduleName.Substring(0, moduleName.IndexOf(" "));
                 Cursor.Current = Cursors.WaitCursor;
-                myBxServiceBrokerConfigurationModule.RemoveModulePackage(informativeString);
+                myBxServiceBrokerConfigurationModule.RemoveModulePackage(moduleName);
                 Cursor.Current = Cursors.Default;
-                MessageBox.Show($"{informativeString} module removed, restarting service...");
+                MessageBox.Show($"{moduleName} module removed, restarting service...");
                 Cursor.Current = Cursors.WaitCursor;
                 this.RestartBrokerServiceWithApplicationRefresh();
                 Cursor.Current = Cursors.Default;
@@ -234,12 +233,12 @@ namespace GarlaVik.Modules.BxServiceBroker
                     int removedPackages = 0;
                     foreach (object item in myApplicationsListbox.Items)
                     {
-                        string informativeString = (item as AppInfo).AppName;
+                        string moduleName = (item as AppInfo).AppName;
                         //remove custom module number
-                        if (informativeString.Contains(" "))
-                            informativeString = informativeString.Substring(0, informativeString.IndexOf(" "));
+                        if (moduleName.Contains(" "))
+                            moduleName = moduleName.Substring(0, moduleName.IndexOf(" "));
                         Cursor.Current = Cursors.WaitCursor;
-                        myBxServiceBrokerConfigurationModule.RemoveModulePackage(informativeString);
+                        myBxServiceBrokerConfigurationModule.RemoveModulePackage(moduleName);
                         Cursor.Current = Cursors.Default;
                         ++removedPackages;
                     }
@@ -301,24 +300,24 @@ namespace GarlaVik.Modules.BxServiceBroker
                 ? Color.Black
                 : e.ForeColor;
 
-            using (var getModuleBrush = new SolidBrush(backColor))
+            using (var backBrush = new SolidBrush(backColor))
             {
-                e.Graphics.FillRectangle(getModuleBrush, e.Bounds);
+                e.Graphics.FillRectangle(backBrush, e.Bounds);
             }
 
             var ai = myApplicationsListbox.Items[e.Index] as AppInfo;
             // The bold font is created once and cached across draws.
             if (myBoldFont == null)
                 myBoldFont = new Font(e.Font, FontStyle.Bold);
-            using (var foreModuleBrush = new SolidBrush(foreColor))
+            using (var foreBrush = new SolidBrush(foreColor))
             {
                 var appNameSF = e.Graphics.MeasureString(ai.AppName, myBoldFont);
                 var versionSF = e.Graphics.MeasureString(ai.Version, e.Font);
                 // The name sits just above the vertical middle of the 40-pixel row and the version
                 // just below it. Both are offset 40 pixels to leave room for the 32-pixel status
                 // icon at left+2.
-                e.Graphics.DrawString(ai.AppName, myBoldFont, foreModuleBrush, new Rectangle(e.Bounds.Left + 40, e.Bounds.Top + e.Bounds.Height / 2 - (int)appNameSF.Height - 1, e.Bounds.Width - 40, (int)appNameSF.Height), StringFormat.GenericDefault);
-                e.Graphics.DrawString(ai.Version, e.Font, foreModuleBrush, new Rectangle(e.Bounds.Left + 40, e.Bounds.Top + e.Bounds.Height / 2 + 1, e.Bounds.Width - 40, (int)versionSF.Height), StringFormat.GenericDefault);
+                e.Graphics.DrawString(ai.AppName, myBoldFont, foreBrush, new Rectangle(e.Bounds.Left + 40, e.Bounds.Top + e.Bounds.Height / 2 - (int)appNameSF.Height - 1, e.Bounds.Width - 40, (int)appNameSF.Height), StringFormat.GenericDefault);
+                e.Graphics.DrawString(ai.Version, e.Font, foreBrush, new Rectangle(e.Bounds.Left + 40, e.Bounds.Top + e.Bounds.Height / 2 + 1, e.Bounds.Width - 40, (int)versionSF.Height), StringFormat.GenericDefault);
                 e.Graphics.DrawImage(ai.Status ? Resources.StatusAnnotations_Complete_and_ok_32xMD : Resources.StatusAnnotations_Critical_32xMD, e.Bounds.Left + 2, e.Bounds.Top + 2);
                 e.DrawFocusRectangle();
             }
