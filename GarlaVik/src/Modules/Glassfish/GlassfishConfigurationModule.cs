@@ -56,12 +56,9 @@ namespace GarlaVik.Modules.Glassfish
 
         public void ReadGlassfishDirectory()
         {
-            Microsoft.Win32.RegistryKey key;
-            key = Microsoft.Win32.Registry.LocalMachine;
-            Microsoft.Win32.RegistryKey subkey = key.OpenSubKey(KEYPATH);
-            object result = subkey.GetValue(KEY_DIRECTORY);
+            Microsoft.Win32.RegistryKey subkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(KEYPATH);
+            string glassfishRoot = (string)subkey.GetValue(KEY_DIRECTORY);
             subkey.Close();
-            string glassfishRoot = (string)result;
             myGlassfishDirectory = Path.Combine(glassfishRoot, DIR_GLASSFISH);
         }
 

@@ -49,14 +49,13 @@ namespace GarlaVik.Modules.Glassfish
             xml.LoadXml(res);
             var entries = xml.SelectNodes("//entry[@key='childResources']/map/entry");
 
-            var apps = new List<string>();
+            var keys = new List<string>();
             foreach (XmlNode n in entries)
             {
-                var appname = n.Attributes["key"].Value;
-                apps.Add(appname);
+                keys.Add(n.Attributes["key"].Value);
             }
 
-            return apps;
+            return keys;
         }
         /// <summary>
         /// Appends " (version)" to each application name, for example "app (1.2)". An application
@@ -228,8 +227,6 @@ namespace GarlaVik.Modules.Glassfish
         {
             var url = myBaseURL + "/management/domain/resources/jdbc-connection-pool/" + HttpUtility.UrlEncode(poolName) + "/property";
 
-            var par = new List<ParEntry>();
-
             var jsParts = new List<string>();
 
             foreach (var e in sqlProperties)
@@ -238,7 +235,7 @@ namespace GarlaVik.Modules.Glassfish
             }
 
             var js = "[" + string.Join(",", jsParts.ToArray()) + "]";
-            string res = HandleResult(RESTLib.HttpPostJSON(url, js, myUsername, myPassword));
+            HandleResult(RESTLib.HttpPostJSON(url, js, myUsername, myPassword));
         }
 
         public void SetDatabaseForBXConnectionPool(DatabaseEntry de)
@@ -273,7 +270,7 @@ namespace GarlaVik.Modules.Glassfish
         {
             try
             {
-                var apps = ListApplications();
+                ListApplications();
                 return true;
             }
             catch (Exception ex)

@@ -109,9 +109,7 @@ namespace GarlaVik.Modules.Tomcat
                             if ((selectedDatabases != null) && (selectedDatabases.Contains(de.DatabaseName)) && (de.Active))
                             {
                                 XmlNode cnode = doc.CreateElement("Context");
-                                string contextPath = string.Empty;
-                                cnode = doc.CreateElement("Context");
-                                contextPath = "/" + appInfo.AppName + "-" + de.DatabaseName;
+                                string contextPath = "/" + appInfo.AppName + "-" + de.DatabaseName;
                                 AddAttribute(doc, cnode, "path", contextPath);
                                 AddAttribute(doc, cnode, "docBase", appInfo.AppName + "-" + de.DatabaseName);
                                 hostNode.AppendChild(cnode);
